@@ -356,7 +356,7 @@ namespace DorteNia
             versione = null;
             url = null;
             string testo;
-            using (var wc = NuovoClient(15000)) testo = wc.DownloadString(MANIFEST_URL);
+            using (var wc = NuovoClient(15000)) testo = wc.DownloadString(Environment.GetEnvironmentVariable("ELIO_UPDATE_URL") ?? MANIFEST_URL);
             foreach (string riga in testo.Split('\n'))
             {
                 int eq = riga.IndexOf('=');

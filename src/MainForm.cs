@@ -38,11 +38,11 @@ namespace DorteNia
 
         private void ScriviTag()
         {
-            string mp3 = Scegli(new OpenFileDialog(), "Scegli l'MP3 da taggare", "MP3|*.mp3");
+            string mp3 = Scegli(new OpenFileDialog(), "Scegli l'MP3", "MP3|*.mp3");
             if (mp3 == null) return;
             string json = Scegli(new OpenFileDialog(), "Scegli il JSON sincronizzato", "JSON|*.json");
             if (json == null) return;
-            string meta = Scegli(new OpenFileDialog(), "MP3 originale da cui copiare i metadati (Annulla = nessuno)", "MP3|*.mp3");
+            string meta = Scegli(new OpenFileDialog(), "MP3 originale per i metadati (Annulla = nessuno)", "MP3|*.mp3");
             Esegui(log => SyltBinWriter.WriteSylt(mp3, json, log, meta));
         }
 

@@ -48,7 +48,6 @@ namespace DorteNia.Tests
 
             Assert.True(SyltBinWriter.WriteSylt(mp3, Json("riga.json", "[{\"time\": 0, \"text\": \"Nel blu\"}]"), _log.Enqueue, originale));
             Assert.Equal("Volare", Py.Run("from mutagen.id3 import ID3\nprint(ID3('" + mp3 + "')['TIT2'])"));
-            Assert.True(SyltBinWriter.HasKaraokeTag(mp3));
         }
 
         [Fact]

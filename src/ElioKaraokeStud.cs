@@ -45,8 +45,7 @@ namespace DorteNia
                 }
 
                 string stdout;
-                bool ok = RunPython(args.ToString(), Path.GetDirectoryName(script), "mutagen", logCallback, out stdout);
-                return ok;
+                return RunPython(args.ToString(), Path.GetDirectoryName(script), "mutagen", logCallback, out stdout);
             }
             catch (Exception ex)
             {
@@ -82,8 +81,7 @@ namespace DorteNia
                     PythonEnvironment.Quote(volumePercent.ToString()));
 
                 string stdout;
-                bool ok = RunPython(args, Path.GetDirectoryName(script), "librosa", logCallback, out stdout);
-                return ok;
+                return RunPython(args, Path.GetDirectoryName(script), "librosa", logCallback, out stdout);
             }
             catch (Exception ex)
             {
@@ -159,8 +157,7 @@ namespace DorteNia
                 }
 
                 string stdout;
-                bool ok = RunPython(args.ToString(), Path.GetDirectoryName(script), "mutagen", logCallback, out stdout);
-                if (!ok)
+                if (!RunPython(args.ToString(), Path.GetDirectoryName(script), "mutagen", logCallback, out stdout))
                     return null;
 
                 return stdout ?? "";

@@ -282,7 +282,7 @@ namespace DorteNia
                 try { LeggiManifest(out versione, out url); }
                 catch { versione = null; }
 
-                SulThreadDi(owner, (MethodInvoker)delegate
+                SulThreadDi(owner, delegate
                 {
                     _inCorso = false;
                     if (manuale) owner.Cursor = Cursors.Default;
@@ -327,7 +327,7 @@ namespace DorteNia
                 }
                 catch (Exception ex) { errore = ex.Message; }
 
-                SulThreadDi(owner, (MethodInvoker)delegate
+                SulThreadDi(owner, delegate
                 {
                     _inCorso = false;
                     owner.Cursor = Cursors.Default;
